@@ -60,22 +60,26 @@ int16_t mdClose(int32_t path)
     return 0;
 }
 
-int32_t mdSendEx(int32_t path, int32_t netNo, int32_t stNo, int32_t devType, int32_t devNo, int32_t *size, int16_t *data)
+/* Copies size bytes to (send) or from the memory of devNo. */
+static int32_t transfer(int32_t path, int32_t devType, int32_t devNo, int32_t size, int16_t *data, int send)
 {
     int32_t err;
-    int16_t *mem = words_at(path, devType, devNo, *size, &err);
-    (void)netNo; (void)stNo;
-    if (mem) memcpy(mem, data, (size_t)*size);
+    int16_t *mem = words_at(path, devType, devNo, size, &err);
+    if (mem && send) memcpy(mem, data, (size_t)size);
+    else if (mem) memcpy(data, mem, (size_t)size);
     return err;
+}
+
+int32_t mdSendEx(int32_t path, int32_t netNo, int32_t stNo, int32_t devType, int32_t devNo, int32_t *size, int16_t *data)
+{
+    (void)netNo; (void)stNo;
+    return transfer(path, devType, devNo, *size, data, 1);
 }
 
 int32_t mdReceiveEx(int32_t path, int32_t netNo, int32_t stNo, int32_t devType, int32_t devNo, int32_t *size, int16_t *data)
 {
-    int32_t err;
-    int16_t *mem = words_at(path, devType, devNo, *size, &err);
     (void)netNo; (void)stNo;
-    if (mem) memcpy(data, mem, (size_t)*size);
-    return err;
+    return transfer(path, devType, devNo, *size, data, 0);
 }
 
 /* Sets or clears bit devNo of B. */
