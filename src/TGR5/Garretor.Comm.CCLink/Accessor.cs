@@ -145,7 +145,7 @@ namespace Garretor.Comms.Accessors
                         if (_instanceCount == 0)
                         {
                             Debug.WriteLine($"关闭通道:{_path}");
-                            var ret = CCLink.Mdfunc32.MdClose(_path);
+                            CCLink.Mdfunc32.MdClose(_path);
                         }
                     }
                 }

@@ -54,7 +54,7 @@ namespace Garretor.Comms.Accessors
         /// <param name="flag"></param>
         protected static void SetBoolByAddress(int address, ref short value, bool flag)
         {
-            value = flag ? (short)(value | ((short)(1 << (address % 16)))) : (short)(value & ((short)~((short)(1 << (address % 16)))));
+            value = flag ? (short)(value | (short)(1 << (address % 16))) : (short)(value & ~(1 << (address % 16)));
         }
         /// <summary>
         /// 读取指定地址的数值
@@ -70,7 +70,7 @@ namespace Garretor.Comms.Accessors
             var result = false;
             lock (Accessor.Mdfunc32Lock)
             {
-                var area = address.Area == AreaType.B ? (short)23 : (short)24;
+                var area = address.Area == AreaType.B ? 23 : 24;
                 ret = CCLink.Mdfunc32.MdReceiveEx(Config.Path, Config.NetNo, Config.StNo, area, address.Address, ref dataSize, ref data);
             }
             if (ret != 0)
